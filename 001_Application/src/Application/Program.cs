@@ -81,7 +81,7 @@ namespace Application
                             {
                                 plugin.Activate();
 
-                                plugin.Execute();
+                                plugin.PerformAction();
 
                                 plugin.Deactivate();
 
