@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PluginHost.Tests
@@ -81,7 +82,7 @@ namespace PluginHost.Tests
             start.Environment["MONO_IOMAP"] = "all";
 
             using Process process = Process.Start(start);
-            var error = process.StandardError.ReadToEndAsync();
+            Task<string> error = process.StandardError.ReadToEndAsync();
             string output = process.StandardOutput.ReadToEnd();
             Assert.True(process.WaitForExit(60000), "the program did not end");
             Assert.True(process.ExitCode == 0, output + error.Result);
