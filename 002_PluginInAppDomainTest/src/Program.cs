@@ -46,11 +46,11 @@ namespace PluginInAppDomainTest
                     //of this folder will be accessible to the
                     //plug-ins.
                     appDomainSetup.ApplicationBase =
-                        System.AppDomain.CurrentDomain.BaseDirectory;
+                        AppDomain.CurrentDomain.BaseDirectory;
 
                     //Give the context a friendly name based on the plug-in name.
                     AppDomain appDomain =
-                        System.AppDomain.CreateDomain(pluginPath, null, appDomainSetup);
+                        AppDomain.CreateDomain(pluginPath, null, appDomainSetup);
 
                     //Let the callback look who called,
                     //by passing the path of the plug-in via the appDomain.
