@@ -112,10 +112,8 @@ namespace PluginInAppDomainTest
                 // LoadFrom runs inside the child domain, so the library is tied to this domain and
                 // is released when Main unloads it. GetTypes throws if any type in the library
                 // cannot be loaded, and then nothing from that library runs.
-                Assembly pluginAssembly = null;
-
                 //load the assembly in this domain
-                pluginAssembly = Assembly.LoadFrom(pluginPath);
+                Assembly pluginAssembly = Assembly.LoadFrom(pluginPath);
 
                 //for each of the types in the assembly,
                 foreach (Type type in pluginAssembly.GetTypes())
